@@ -1,0 +1,24 @@
+namespace Zalrolio.Database {
+    public class MigrationHelper {
+        public MigrationHelper(DatabaseProvider provider, string connectionString) {
+            this.ConnectionString = connectionString;
+        }
+
+        private string ConnectionString { get; set; }
+        private DatabaseProvider Provider { get; set; }
+
+        /// <summary>
+        /// The number matches a [Migration] version; a lower target than current runs Down methods.
+        /// </summary>
+        public void MigrateTo(int number) {
+            // Migrations are discovered in the assembly that holds MigrationHelper.
+            var m = new Migrator.Migrator(this.Provider.ToString(), this.ConnectionString, typeof(MigrationHelper).Assembly);
+            m.MigrateTo(number);
+        }
+
+        public void MigrateToLatest() {
+            var m = new Migrator.Migrator(this.Provider.ToString(), this.ConnectionString, typeof(MigrationHelper).Assembly);
+            m.MigrateToLastVersion();
+        }
+    }
+}
