@@ -1,6 +1,7 @@
 namespace Zalrolio.Database {
     public class MigrationHelper {
         public MigrationHelper(DatabaseProvider provider, string connectionString) {
+            this.Provider = provider;
             this.ConnectionString = connectionString;
         }
 

@@ -22,7 +22,7 @@ namespace Zalrolio.ShortUrls.Database
 
         public override void Down()
         {
-            this.Database.RemoveTable("ShortUrls.Url");
+            this.Database.RemoveTable("Url");
         }
     }
 }
