@@ -3,7 +3,7 @@ using System.Data.Linq.Mapping;
 
 namespace Zalrolio.ShortUrls.Models
 {
-	[Table(Name="Url")]
+	[Table]
 	public class Url
 	{
 		[Column(IsPrimaryKey=true, IsDbGenerated=true)]

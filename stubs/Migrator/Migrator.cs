@@ -1,4 +1,4 @@
-// Stands in for Migrator.NET, which no registry serves here: the members this project calls, for SQL Server.
+// Stand-in for Migrator.NET (no registry serves it): the members this project calls, on SQL Server.
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -10,89 +10,51 @@ using Migrator.Framework;
 namespace Migrator {
     public class Migrator {
         public Migrator(string provider, string connectionString, Assembly assembly) {
-            if (provider != "SqlServer") {
-                throw new NotSupportedException(provider);
-            }
-            this.ConnectionString = connectionString;
-            this.Migrations = assembly.GetTypes().Where(t => t.GetCustomAttribute<MigrationAttribute>() != null)
+            this.Connection = new SqlConnection(connectionString);
+            this.Migrations = assembly.GetTypes().Where(t => t.IsDefined(typeof(MigrationAttribute)))
                 .ToDictionary(t => t.GetCustomAttribute<MigrationAttribute>().Version);
         }
 
-        private string ConnectionString { get; set; }
-        private Dictionary<long, Type> Migrations { get; set; }
+        private Dictionary<long, Type> Migrations { get; }
+        private SqlConnection Connection { get; }
 
         public void MigrateToLastVersion() {
-            this.MigrateTo(this.Migrations.Keys.DefaultIfEmpty().Max());
+            this.MigrateTo(this.Migrations.Keys.Max());
         }
 
         public void MigrateTo(long version) {
-            using (var connection = new SqlConnection(this.ConnectionString)) {
-                connection.Open();
-                var database = new SqlServerDatabase(connection);
-                database.ExecuteNonQuery("IF OBJECT_ID('SchemaInfo') IS NULL CREATE TABLE SchemaInfo (Version BIGINT PRIMARY KEY)");
-                var applied = new List<long>();
-                using (var reader = database.Command("SELECT Version FROM SchemaInfo").ExecuteReader()) {
-                    while (reader.Read()) {
-                        applied.Add(reader.GetInt64(0));
-                    }
-                }
-                var current = applied.DefaultIfEmpty().Max();
+            using (this.Connection) {
+                this.Connection.Open();
+                this.ExecuteNonQuery("IF OBJECT_ID('SchemaInfo') IS NULL CREATE TABLE SchemaInfo (Version BIGINT PRIMARY KEY)");
+                var current = (long)this.ExecuteScalar("SELECT ISNULL(MAX(Version), 0) FROM SchemaInfo");
                 foreach (var v in this.Migrations.Keys.Where(v => v > current && v <= version).OrderBy(v => v)) {
-                    this.Run(database, v, true, "INSERT INTO SchemaInfo (Version) VALUES (@Version)");
+                    this.Run(v, m => m.Up(), "INSERT INTO SchemaInfo (Version) VALUES (@Version)");
                 }
-                foreach (var v in applied.Where(v => v > version).OrderByDescending(v => v)) {
-                    this.Run(database, v, false, "DELETE FROM SchemaInfo WHERE Version = @Version");
+                foreach (var v in this.Migrations.Keys.Where(v => v > version && v <= current).OrderByDescending(v => v)) {
+                    this.Run(v, m => m.Down(), "DELETE FROM SchemaInfo WHERE Version = @Version");
                 }
             }
         }
 
-        private void Run(SqlServerDatabase database, long version, bool up, string record) {
+        private void Run(long version, Action<Migration> step, string record) {
             var migration = (Migration)Activator.CreateInstance(this.Migrations[version]);
-            migration.Database = database;
-            if (up) {
-                migration.Up();
-            } else {
-                migration.Down();
-            }
-            database.Command(record, new SqlParameter("@Version", version)).ExecuteNonQuery();
-        }
-    }
-
-    public class SqlServerDatabase {
-        private static readonly Dictionary<DbType, string> Types = new Dictionary<DbType, string> {
-            { DbType.Int64, "BIGINT" }, { DbType.String, "NVARCHAR({0})" }, { DbType.Date, "DATE" }
-        };
-        private static readonly Dictionary<ColumnProperty, string> Properties = new Dictionary<ColumnProperty, string> {
-            { ColumnProperty.PrimaryKeyWithIdentity, " IDENTITY PRIMARY KEY" }, { ColumnProperty.Unique, " UNIQUE" },
-            { ColumnProperty.Indexed, "" }, { ColumnProperty.NotNull, " NOT NULL" }
-        };
-
-        public SqlServerDatabase(SqlConnection connection) {
-            this.Connection = connection;
-        }
-
-        private SqlConnection Connection { get; set; }
-
-        public SqlCommand Command(string sql, params SqlParameter[] parameters) {
-            var command = new SqlCommand(sql, this.Connection);
-            command.Parameters.AddRange(parameters);
-            return command;
+            migration.Database = this;
+            step(migration);
+            var command = new SqlCommand(record, this.Connection);
+            command.Parameters.AddWithValue("@Version", version);
+            command.ExecuteNonQuery();
         }
 
         public object ExecuteScalar(string sql) {
-            return this.Command(sql).ExecuteScalar();
+            return new SqlCommand(sql, this.Connection).ExecuteScalar();
         }
 
-        public int ExecuteNonQuery(string sql) {
-            return this.Command(sql).ExecuteNonQuery();
+        public void ExecuteNonQuery(string sql) {
+            new SqlCommand(sql, this.Connection).ExecuteNonQuery();
         }
 
         public void AddTable(string name, params Column[] columns) {
-            this.ExecuteNonQuery("CREATE TABLE " + name + " (" + string.Join(", ", columns.Select(c =>
-                c.Name + " " + string.Format(Types[c.Type], c.Size) + Properties[c.Property])) + ")");
-            foreach (var c in columns.Where(c => c.Property == ColumnProperty.Indexed)) {
-                this.ExecuteNonQuery("CREATE INDEX IX_" + name + "_" + c.Name + " ON " + name + " (" + c.Name + ")");
-            }
+            this.ExecuteNonQuery("CREATE TABLE " + name + " (" + string.Join(", ", columns.Select(c => c.Sql)) + ")");
         }
 
         public void RemoveTable(string name) {
@@ -115,34 +77,31 @@ namespace Migrator.Framework {
             this.Version = version;
         }
 
-        public long Version { get; private set; }
+        public long Version { get; }
     }
 
     public abstract class Migration {
-        public SqlServerDatabase Database { get; set; }
+        public Migrator Database { get; set; }
 
         public abstract void Up();
 
         public abstract void Down();
     }
 
-    public enum ColumnProperty {
-        PrimaryKeyWithIdentity, Unique, Indexed, NotNull
-    }
+    public enum ColumnProperty { PrimaryKeyWithIdentity, Unique, Indexed, NotNull }
 
     public class Column {
+        private static readonly Dictionary<DbType, string> Types = new Dictionary<DbType, string> {
+            [DbType.Int64] = "BIGINT", [DbType.String] = "NVARCHAR({1})", [DbType.Date] = "DATE"
+        };
+        private static readonly string[] Properties = { " IDENTITY PRIMARY KEY", " UNIQUE", " INDEX IX_{0}", " NOT NULL" };
+
         public Column(string name, DbType type, ColumnProperty property) : this(name, type, 0, property) {}
 
         public Column(string name, DbType type, int size, ColumnProperty property) {
-            this.Name = name;
-            this.Type = type;
-            this.Size = size;
-            this.Property = property;
+            this.Sql = string.Format("{0} " + Types[type] + Properties[(int)property], name, size);
         }
 
-        public string Name { get; private set; }
-        public DbType Type { get; private set; }
-        public int Size { get; private set; }
-        public ColumnProperty Property { get; private set; }
+        public string Sql { get; }
     }
 }
