@@ -13,13 +13,11 @@ namespace Zalrolio.Database {
         /// </summary>
         public void MigrateTo(int number) {
             // Migrations are discovered in the assembly that holds MigrationHelper.
-            var m = new Migrator.Migrator(this.Provider.ToString(), this.ConnectionString, typeof(MigrationHelper).Assembly);
-            m.MigrateTo(number);
+            new Migrator.Migrator(this.Provider.ToString(), this.ConnectionString, typeof(MigrationHelper).Assembly).MigrateTo(number);
         }
 
         public void MigrateToLatest() {
-            var m = new Migrator.Migrator(this.Provider.ToString(), this.ConnectionString, typeof(MigrationHelper).Assembly);
-            m.MigrateToLastVersion();
+            new Migrator.Migrator(this.Provider.ToString(), this.ConnectionString, typeof(MigrationHelper).Assembly).MigrateToLastVersion();
         }
     }
 }
