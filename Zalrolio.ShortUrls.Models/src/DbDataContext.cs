@@ -1,8 +1,4 @@
-using System.Configuration;
-using System.Data.Linq;
 using System.Data.Linq.Mapping;
-using System.Data;
-using System.Linq.Expressions;
 
 namespace Zalrolio.ShortUrls.Models
 {
@@ -56,4 +52,3 @@ namespace Zalrolio.ShortUrls.Models
 	}
 
 }
-#pragma warning restore 1591
