@@ -12,6 +12,7 @@ namespace Zalrolio {
         private const string CodeCharacters = "abcdefghijklmnopqrstuvwxyzABCDEFGHIJKLMNOPQRSTUVWXYZ0123456789";
         private static readonly Random Random = new Random();
         private static readonly string Prefix = ConfigurationManager.AppSettings["Prefix"];
+        private static readonly LongUrlValidator Validator = new LongUrlValidator { ValidDomains = ConfigurationManager.AppSettings["ValidDomains"]?.Split(',') };
 
         public static void Main(string[] args) {
             if (args.FirstOrDefault() == "migrate") {
@@ -43,7 +44,7 @@ namespace Zalrolio {
             using (var db = new DbDataContext()) {
                 if (context.Request.HttpMethod == "POST") {
                     var longUrl = new StreamReader(context.Request.InputStream).ReadToEnd();
-                    var error = new LongUrlValidator { ValidDomains = ConfigurationManager.AppSettings["ValidDomains"]?.Split(',') }.Validate(longUrl);
+                    var error = Validator.Validate(longUrl);
                     if (error != null) {
                         context.Response.StatusCode = 400;
                         return error;
